@@ -44,6 +44,7 @@ public class FX3SPlcTests : IClassFixture<StandInPlcFixture>
     {
         var plc = plcs.Connect(plcs.PlcPort);
         Assert.Equal("X0=1;X1=0;X2=0;X3=0;X4=0;X5=0;X6=0;X7=0;X10=0;X11=1", plc.PLC_Getvalue("X0", 10));
+        Assert.Equal("X10=0;X11=1", plc.PLC_Getvalue("X10", 2));
         plc.PortClose();
     }
 

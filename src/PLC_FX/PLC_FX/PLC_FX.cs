@@ -946,11 +946,11 @@ namespace PLC_FX
                         if (i < para3 - 1)
                         {
 
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + Convert.ToString(Convert.ToInt32(para2.Substring(1, 4)) + i,8) + "=" + messageData.Substring(4 + i, 1) + ";";
+                            OKMessageData = OKMessageData + para2.Substring(0, 1) + Convert.ToString(Convert.ToInt32(para2.Substring(1, 4), 8) + i,8) + "=" + messageData.Substring(4 + i, 1) + ";";
                         }
                         else
                         {
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + Convert.ToString(Convert.ToInt32(para2.Substring(1, 4)) + i,8) + "=" + messageData.Substring(4 + i, 1);
+                            OKMessageData = OKMessageData + para2.Substring(0, 1) + Convert.ToString(Convert.ToInt32(para2.Substring(1, 4), 8) + i,8) + "=" + messageData.Substring(4 + i, 1);
                         }
                     }
                 }
