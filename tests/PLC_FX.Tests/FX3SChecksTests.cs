@@ -10,7 +10,7 @@ public class FX3SChecksTests
     [InlineData("rc1")]
     public void Portini_refuses_a_missing_or_wrong_password(string password)
     {
-        var plc = new FX3S { Port_name = "/dev/null", Password = password };
+        var plc = new FX3S { Password = password };
         Assert.False(plc.Portini());
     }
 
