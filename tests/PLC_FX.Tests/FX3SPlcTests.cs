@@ -2,8 +2,7 @@ using PLC_FX;
 
 namespace PLC_FX.Tests;
 
-// Each job of FX3S end to end, against the stand-in PLC on a socat serial pair, one test at a time
-// (FX3S keeps its receive position static).
+// Each job of FX3S end to end, against the stand-in PLC on a socat serial pair.
 public class FX3SPlcTests : IClassFixture<StandInPlcFixture>
 {
     readonly StandInPlcFixture plcs;
@@ -46,6 +45,21 @@ public class FX3SPlcTests : IClassFixture<StandInPlcFixture>
         Assert.Equal("X0=1;X1=0;X2=0;X3=0;X4=0;X5=0;X6=0;X7=0;X10=0;X11=1", plc.PLC_Getvalue("X0", 10));
         Assert.Equal("X10=0;X11=1", plc.PLC_Getvalue("X10", 2));
         plc.PortClose();
+    }
+
+    [Fact]
+    public async Task Two_instances_read_their_own_PLCs_at_the_same_time()
+    {
+        var first = plcs.Connect(plcs.PlcPort);
+        var second = plcs.Connect(plcs.SecondPlcPort);
+        Assert.Equal("Write_OK", first.PLC_Setvalue("D300", "11"));
+        Assert.Equal("Write_OK", second.PLC_Setvalue("D300", 2, "22;23"));
+        var firstReads = Task.Run(() => Enumerable.Range(0, 20).Select(_ => first.PLC_Getvalue("D300")).ToList());
+        var secondReads = Enumerable.Range(0, 20).Select(_ => second.PLC_Getvalue("D300", 2)).ToList();
+        Assert.All(await firstReads, answer => Assert.Equal("D300=11", answer));
+        Assert.All(secondReads, answer => Assert.Equal("D300=22;D301=23", answer));
+        first.PortClose();
+        second.PortClose();
     }
 
     [Fact]

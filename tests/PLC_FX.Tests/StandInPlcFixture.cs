@@ -4,22 +4,25 @@ using PLC_FX;
 
 namespace PLC_FX.Tests;
 
-// Starts two socat pseudo-terminal pairs in a fresh temp folder: one with the stand-in FX3S PLC
-// (stubs/FX3S_PLC) on its far end, with X0 and X11 preset, and one with nothing on its far end.
+// Starts three socat pseudo-terminal pairs in a fresh temp folder: two with a stand-in FX3S PLC
+// (stubs/FX3S_PLC) on their far end, with X0 and X11 preset, and one with nothing on its far end.
 public sealed class StandInPlcFixture : IDisposable
 {
     readonly string folder = Directory.CreateTempSubdirectory("fx3s-").FullName;
     readonly List<Process> processes = new();
 
     public string PlcPort => Path.Combine(folder, "pc");
+    public string SecondPlcPort => Path.Combine(folder, "second-pc");
     public string IdlePort => Path.Combine(folder, "idle-pc");
 
     public StandInPlcFixture()
     {
         Socat("plc", "pc");
+        Socat("second-plc", "second-pc");
         Socat("idle-plc", "idle-pc");
-        Start("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "FX3S_PLC.dll")} {Path.Combine(folder, "plc")} X0=1 X11=1")
-            .StandardOutput.ReadLine(); // it says so once its port is open
+        foreach (string plcEnd in new[] { "plc", "second-plc" })
+            Start("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "FX3S_PLC.dll")} {Path.Combine(folder, plcEnd)} X0=1 X11=1")
+                .StandardOutput.ReadLine(); // it says so once its port is open
     }
 
     // Opens the port as a caller does: 9600 baud, 7 data bits, 1 stop bit, even parity.

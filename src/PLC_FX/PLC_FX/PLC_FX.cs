@@ -17,7 +17,7 @@ namespace PLC_FX
             bool readover = false;
             bool readbz = false;
             bool timeout = false;
-            static int p_SerialPortRecv = 0;
+            int p_SerialPortRecv = 0;
             private byte[] byteSerialPortRecv;
             private int rev_bytenum;
             private System.Timers.Timer SerialPortRecvTimer;
