@@ -326,16 +326,16 @@ namespace PLC_FX
                             SerialPortRecvTimeout.Stop();
                             SerialPortRecvTimer.Stop();
 
-                            string abc = ToHexString(byteSerialPortRecv);
+                            string rev_hex = ToHexString(byteSerialPortRecv);
                             switch (command.Substring(0, 1))
                             {
                                 case "X":
                                 case "Y":
                                 case "M":
-                                    result = Readcoil_rev_result(abc, command, number);
+                                    result = Readcoil_rev_result(rev_hex, command, number);
                                 break;
                                 case "D":
-                                    result = Read_OneD_rev_result(abc, command, number);
+                                    result = Read_OneD_rev_result(rev_hex, command, number);
                                 break;
                                 default:
                                     send_hex_command = "Err=XYMD_err";
@@ -468,9 +468,9 @@ namespace PLC_FX
                             SerialPortRecvTimeout.Stop();
                             SerialPortRecvTimer.Stop();
 
-                            string abc = ToHexString(byteSerialPortRecv);
+                            string rev_hex = ToHexString(byteSerialPortRecv);
                             
-                            result = Read_DoubleD_rev_Result(abc, command, number);
+                            result = Read_DoubleD_rev_Result(rev_hex, command, number);
                                   
                         return result;
                     
@@ -611,17 +611,17 @@ namespace PLC_FX
                             SerialPortRecvTimeout.Stop();
                             SerialPortRecvTimer.Stop();
                             
-                            string abc = ToHexString(byteSerialPortRecv);
+                            string rev_hex = ToHexString(byteSerialPortRecv);
                             
 
                             switch (command.Substring(0, 1))
                             {
                                 case "Y":
                                 case "M":
-                                    result = Writecoil_rev_result(abc);
+                                    result = Writecoil_rev_result(rev_hex);
                                     break;
                                 case "D":
-                                    result = Write_OneD_rev_result(abc);
+                                    result = Write_OneD_rev_result(rev_hex);
                                     break;
                                 default:
                                     send_hex_command = "Err=YMD_err";
@@ -750,10 +750,10 @@ namespace PLC_FX
                             SerialPortRecvTimeout.Stop();
                             SerialPortRecvTimer.Stop();
                             
-                            string abc = ToHexString(byteSerialPortRecv);
+                            string rev_hex = ToHexString(byteSerialPortRecv);
                             
 
-                            result = Write_DoubleD_rev_result(abc);
+                            result = Write_DoubleD_rev_result(rev_hex);
                             return result;
 
                         }
@@ -859,21 +859,21 @@ namespace PLC_FX
         #endregion
 
         #region Commands Handler
-            private string Readcoil_command(string para1,string para2,int para3)
+            private string Readcoil_command(string command_name,string adr,int number)
             {
                 string err=string.Empty;
                 #region Check Error
-                    if (para1 != "Readcoil")
+                    if (command_name != "Readcoil")
                     {
                         err = "Command_err";
                         return "Err=" + err;
                     }
-                    if (Convert.ToInt32(para2.Length) != 5)
+                    if (Convert.ToInt32(adr.Length) != 5)
                     {
                         err = "commandLength_err";
                         return "Err=" + err;
                     }
-                    if (para3 > 0xff)
+                    if (number > 0xff)
                     {
                         err = "requstLength_err";
                         return "Err=" + err;
@@ -887,7 +887,7 @@ namespace PLC_FX
                     string message = string.Empty;
 
                     byte[] message_byte = new byte[2];
-                    message = "00" + "FF" + "BR" + "A" + para2 + para3.ToString("X2");
+                    message = "00" + "FF" + "BR" + "A" + adr + number.ToString("X2");
 
                     byte[] message_char = new byte[message.Length];
                     message_char = System.Text.Encoding.Default.GetBytes(message);
@@ -900,14 +900,14 @@ namespace PLC_FX
                 return send_Char_command;
             }
 
-            private string Readcoil_rev_result(string abc,string para2,int para3)
+            private string Readcoil_rev_result(string rev_hex,string adr,int number)
             {
                 string res_rev_result = string.Empty;
                 string OKMessageData = string.Empty;
 
                 byte[] tempLRC = new byte[2];
 
-                string rec_list=abc.Replace(" ","");
+                string rec_list=rev_hex.Replace(" ","");
                 string rec_messageData = rec_list.Substring(0, rec_list.Length-4).Remove(0,2);
                 string rec_checkNum = rec_list.Substring(rec_list.Length - 4, 4);
 
@@ -923,34 +923,34 @@ namespace PLC_FX
                     return "Err=" + res_rev_result;
                 }
                 string messageData=System.Text.Encoding.ASCII.GetString(rec_Bytes);
-                if (para2.Substring(0,1) == "M")
+                if (adr.Substring(0,1) == "M")
                 {
-                    for (int i = 0; i < para3; i++)
+                    for (int i = 0; i < number; i++)
                     {
-                        if (i < para3 - 1)
+                        if (i < number - 1)
                         {
 
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + (Convert.ToInt32(para2.Substring(1, 4)) + i) + "=" + messageData.Substring(4 + i, 1) + ";";
+                            OKMessageData = OKMessageData + adr.Substring(0, 1) + (Convert.ToInt32(adr.Substring(1, 4)) + i) + "=" + messageData.Substring(4 + i, 1) + ";";
                         }
                         else
                         {
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + (Convert.ToInt32(para2.Substring(1, 4)) + i) + "=" + messageData.Substring(4 + i, 1);
+                            OKMessageData = OKMessageData + adr.Substring(0, 1) + (Convert.ToInt32(adr.Substring(1, 4)) + i) + "=" + messageData.Substring(4 + i, 1);
                         }
                     }
                 }
 
-                if (para2.Substring(0, 1) == "X" || para2.Substring(0, 1) =="Y")
+                if (adr.Substring(0, 1) == "X" || adr.Substring(0, 1) =="Y")
                 {
-                    for (int i = 0; i < para3; i++)
+                    for (int i = 0; i < number; i++)
                     {
-                        if (i < para3 - 1)
+                        if (i < number - 1)
                         {
 
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + Convert.ToString(Convert.ToInt32(para2.Substring(1, 4), 8) + i,8) + "=" + messageData.Substring(4 + i, 1) + ";";
+                            OKMessageData = OKMessageData + adr.Substring(0, 1) + Convert.ToString(Convert.ToInt32(adr.Substring(1, 4), 8) + i,8) + "=" + messageData.Substring(4 + i, 1) + ";";
                         }
                         else
                         {
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + Convert.ToString(Convert.ToInt32(para2.Substring(1, 4), 8) + i,8) + "=" + messageData.Substring(4 + i, 1);
+                            OKMessageData = OKMessageData + adr.Substring(0, 1) + Convert.ToString(Convert.ToInt32(adr.Substring(1, 4), 8) + i,8) + "=" + messageData.Substring(4 + i, 1);
                         }
                     }
                 }
@@ -958,31 +958,31 @@ namespace PLC_FX
                 return OKMessageData;
             }
 
-            private string Writecoil(string para1, string para2, int para3, string para4)
+            private string Writecoil(string command_name, string adr, int number, string Write_value)
             {
                 string err = string.Empty;
                 #region Check Error
-                if (para1 != "Writecoil")
+                if (command_name != "Writecoil")
                 {
                     err = "Command_Err";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(para2.Length) != 5)
+                if (Convert.ToInt32(adr.Length) != 5)
                 {
                     err = "Adr_Err1";
                     return "Err=" + err;
                 }
-                if (!para2.Contains("Y") && !para2.Contains("M"))
+                if (!adr.Contains("Y") && !adr.Contains("M"))
                 {
                     err = "Adr_Err1";
                     return "Err=" + err;
                 }
-                if (para3 > 0xa0)
+                if (number > 0xa0)
                 {
                     err = "Number_Err";
                     return "Err=" + err;
                 }
-                if (para3 !=Convert.ToInt32(para4.Length))
+                if (number !=Convert.ToInt32(Write_value.Length))
                 {
                     err = "number of value is not equal ";
                     return "Err=" + err;
@@ -997,7 +997,7 @@ namespace PLC_FX
                 string message = string.Empty;
 
                 byte[] message_byte = new byte[2];
-                message = "00" + "FF" + "BW" + "A" + para2 + para3.ToString("X2")+para4;
+                message = "00" + "FF" + "BW" + "A" + adr + number.ToString("X2")+Write_value;
 
                 byte[] message_char = new byte[message.Length];
                 message_char = System.Text.Encoding.Default.GetBytes(message);
@@ -1010,9 +1010,9 @@ namespace PLC_FX
                 return send_Char_command;
             }
 
-            private string Writecoil_rev_result(string para1)
+            private string Writecoil_rev_result(string rev_hex)
             {
-                string res_rev_result = para1.Replace(" ", "");
+                string res_rev_result = rev_hex.Replace(" ", "");
 
                 string pass_rev_result = string.Empty;
                 if (!res_rev_result.Equals("0630304646"))
@@ -1027,26 +1027,26 @@ namespace PLC_FX
                 }
             }
 
-            private string Read_OneD_command(string para1, string para2, int para3)
+            private string Read_OneD_command(string command_name, string adr, int number)
             {
                 string err = string.Empty;
                 #region Check Error
-                if (para1 != "ReadOneD")
+                if (command_name != "ReadOneD")
                 {
                     err = "Err01";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(para2.Length) != 5)
+                if (Convert.ToInt32(adr.Length) != 5)
                 {
                     err = "Err02";
                     return "Err=" + err;
                 }
-                if (!para2.Contains("D"))
+                if (!adr.Contains("D"))
                 {
                     err = "Err04";
                     return "Err=" + err;
                 }
-                if ((para3 > 64) || (para3 < 1))
+                if ((number > 64) || (number < 1))
                 {
                     err = "Err05";
                     return "Err=" + err;
@@ -1057,7 +1057,7 @@ namespace PLC_FX
                 string message = string.Empty;
 
                 byte[] message_byte = new byte[2];
-                message = "00" + "FF" + "WR" + "A" + para2 + para3.ToString("X2");
+                message = "00" + "FF" + "WR" + "A" + adr + number.ToString("X2");
 
                 byte[] message_char = new byte[message.Length];
                 message_char = System.Text.Encoding.Default.GetBytes(message);
@@ -1070,14 +1070,14 @@ namespace PLC_FX
                 return send_Char_command;
             }
 
-            private string Read_OneD_rev_result(string abc, string para2, int para3)
+            private string Read_OneD_rev_result(string rev_hex, string adr, int number)
             {
                 string res_rev_result = string.Empty;
                 string OKMessageData = string.Empty;
 
                 byte[] tempLRC = new byte[2];
 
-                string rec_list = abc.Replace(" ", "");
+                string rec_list = rev_hex.Replace(" ", "");
                 string rec_messageData = rec_list.Substring(0, rec_list.Length - 4).Remove(0, 2);
                 string rec_checkNum = rec_list.Substring(rec_list.Length - 4, 4);
 
@@ -1093,18 +1093,18 @@ namespace PLC_FX
                     return "Err=" + res_rev_result;
                 }
                 string messageData = System.Text.Encoding.ASCII.GetString(rec_Bytes);
-                if (para2.Substring(0, 1) == "D")
+                if (adr.Substring(0, 1) == "D")
                 {
-                    for (int i = 0; i < para3; i++)
+                    for (int i = 0; i < number; i++)
                     {
-                        if (i < para3 - 1)
+                        if (i < number - 1)
                         {
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + (Convert.ToInt32(para2.Substring(1, 4)) + i) +
+                            OKMessageData = OKMessageData + adr.Substring(0, 1) + (Convert.ToInt32(adr.Substring(1, 4)) + i) +
                                 "=" + Convert.ToInt16(messageData.Substring(4 + i * 4, 4),16) + ";";
                         }
                         else
                         {
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + (Convert.ToInt32(para2.Substring(1, 4)) + i) +
+                            OKMessageData = OKMessageData + adr.Substring(0, 1) + (Convert.ToInt32(adr.Substring(1, 4)) + i) +
                                 "=" + Convert.ToInt16(messageData.Substring(4 + i * 4, 4),16);
                         }
                     }
@@ -1115,26 +1115,26 @@ namespace PLC_FX
                 return OKMessageData;
             }
 
-            private string Read_DoubleD_command(string para1, string para2, int para3)
+            private string Read_DoubleD_command(string command_name, string adr, int number)
             {
                 string err = string.Empty;
                 #region Check Error
-                if (para1 != "ReadDoubleD")
+                if (command_name != "ReadDoubleD")
                 {
                     err = "Command_Err";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(para2.Length) != 5)
+                if (Convert.ToInt32(adr.Length) != 5)
                 {
                     err = "Adr_type_Err";
                     return "Err=" + err;
                 }
-                if (!para2.Contains("D"))
+                if (!adr.Contains("D"))
                 {
                     err = "Adr_Soft_Device_Err";
                     return "Err=" + err;
                 }
-                if ((para3 > 32) || (para3 < 1))
+                if ((number > 32) || (number < 1))
                 {
                     err = "number Err";
                     return "Err=" + err;
@@ -1145,8 +1145,8 @@ namespace PLC_FX
                 string message = string.Empty;
 
                 byte[] message_byte = new byte[2];
-                int temp_para3 = para3 * 2;
-                message = "00" + "FF" + "WR" + "A" + para2 + temp_para3.ToString("X2");
+                int word_number = number * 2;
+                message = "00" + "FF" + "WR" + "A" + adr + word_number.ToString("X2");
 
                 byte[] message_char = new byte[message.Length];
                 message_char = System.Text.Encoding.Default.GetBytes(message);
@@ -1159,14 +1159,14 @@ namespace PLC_FX
                 return send_Char_command;
             }
 
-            private string Read_DoubleD_rev_Result(string abc, string para2, int para3)
+            private string Read_DoubleD_rev_Result(string rev_hex, string adr, int number)
             {
                 string res_rev_result = string.Empty;
                 string OKMessageData = string.Empty;
 
                 byte[] tempLRC = new byte[2];
 
-                string rec_list = abc.Replace(" ", "");
+                string rec_list = rev_hex.Replace(" ", "");
                 string rec_messageData = rec_list.Substring(0, rec_list.Length - 4).Remove(0, 2);
                 string rec_checkNum = rec_list.Substring(rec_list.Length - 4, 4);
 
@@ -1182,20 +1182,20 @@ namespace PLC_FX
                     return "Err=" + res_rev_result;
                 }
                 string messageData = System.Text.Encoding.ASCII.GetString(rec_Bytes);
-                if (para2.Substring(0, 1) == "D")
+                if (adr.Substring(0, 1) == "D")
                 {
-                    for (int i = 0; i < para3; i++)
+                    for (int i = 0; i < number; i++)
                     {
-                        if (i < para3 - 1)
+                        if (i < number - 1)
                         {
                             
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + (Convert.ToInt32(para2.Substring(1, 4)) + i*2) +
+                            OKMessageData = OKMessageData + adr.Substring(0, 1) + (Convert.ToInt32(adr.Substring(1, 4)) + i*2) +
                                 "=" + (Convert.ToInt32(messageData.Substring(8 + i * 8, 4), 16)*65536+Convert.ToInt32(messageData.Substring(4 + i * 8, 4), 16)) + ";";
                         }
                         else
                         {
                             
-                            OKMessageData = OKMessageData + para2.Substring(0, 1) + (Convert.ToInt32(para2.Substring(1, 4)) + i * 2) +
+                            OKMessageData = OKMessageData + adr.Substring(0, 1) + (Convert.ToInt32(adr.Substring(1, 4)) + i * 2) +
                                 "=" + (Convert.ToInt32(messageData.Substring(8 + i * 8, 4), 16) * 65536 + Convert.ToInt32(messageData.Substring(4 + i * 8, 4), 16));
                         }
                     }
@@ -1206,32 +1206,32 @@ namespace PLC_FX
                 return OKMessageData;
             }
 
-            private string Write_OneD_command(string para1, string para2, int para3, string para4)
+            private string Write_OneD_command(string command_name, string adr, int number, string Write_value)
             {
                 string err = string.Empty;
                 #region Check Error
-                if (para1 != "WriteOneD")
+                if (command_name != "WriteOneD")
                 {
                     err = "Command_Err";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(para2.Length) != 5)
+                if (Convert.ToInt32(adr.Length) != 5)
                 {
                     err = "Soft_Device_Err1";
                     return "Err=" + err;
                 }
-                if (!para2.Contains("D"))
+                if (!adr.Contains("D"))
                 {
                     err = "Soft_Device_Err1";
                     return "Err=" + err;
                 }
-                if ((para3 > 64) || (para3 < 1))
+                if ((number > 64) || (number < 1))
                 {
                     err = "number of value is Err";
                     return "Err=" + err;
                 }
-                string[] Set_Signle = para4.Split(';');
-                if (para3 != Set_Signle.Length)
+                string[] Set_Signle = Write_value.Split(';');
+                if (number != Set_Signle.Length)
                 {
                     err = "number of value is bot equal";
                     return "Err=" + err;
@@ -1255,7 +1255,7 @@ namespace PLC_FX
                     string message = string.Empty;
 
                     byte[] message_byte = new byte[2];
-                    message = "00" + "FF" + "WW" + "A" + para2 + para3.ToString("X2");
+                    message = "00" + "FF" + "WW" + "A" + adr + number.ToString("X2");
                     foreach (string temp in Set_Signle)
                     {
                         message = message + Convert.ToInt16(temp).ToString("X4");
@@ -1272,9 +1272,9 @@ namespace PLC_FX
                 return send_Char_command;
             }
 
-            private string Write_OneD_rev_result(string para1)
+            private string Write_OneD_rev_result(string rev_hex)
             {
-                string res_rev_result = para1.Replace(" ", "");
+                string res_rev_result = rev_hex.Replace(" ", "");
 
                 string pass_rev_result = string.Empty;
                 if (!res_rev_result.Equals("0630304646"))
@@ -1289,32 +1289,32 @@ namespace PLC_FX
                 }
             }
 
-            private string Write_DoubleD_command(string para1, string para2, int para3, string para4)
+            private string Write_DoubleD_command(string command_name, string adr, int number, string Write_value)
             {
                 string err = string.Empty;
                 #region Check Error
-                if (para1 != "WriteDoubleD")
+                if (command_name != "WriteDoubleD")
                 {
                     err = "Command_Err";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(para2.Length) != 5)
+                if (Convert.ToInt32(adr.Length) != 5)
                 {
                     err = "Adr_Err1";
                     return "Err=" + err;
                 }
-                if (!para2.Contains("D"))
+                if (!adr.Contains("D"))
                 {
                     err = "Adr_Err2";
                     return "Err=" + err;
                 }
-                if ((para3 > 32) || (para3 < 1))
+                if ((number > 32) || (number < 1))
                 {
                     err = "number Err";
                     return "Err=" + err;
                 }
-                string[] Set_Signle = para4.Split(';');
-                if (para3 != Set_Signle.Length)
+                string[] Set_Signle = Write_value.Split(';');
+                if (number != Set_Signle.Length)
                 {
                     err = "number of value is not equal";
                     return "Err=" + err;
@@ -1338,8 +1338,8 @@ namespace PLC_FX
                     string message = string.Empty;
 
                     byte[] message_byte = new byte[2];
-                    int temp_para3 = para3 * 2;
-                    message = "00" + "FF" + "WW" + "A" + para2 + temp_para3.ToString("X2");
+                    int word_number = number * 2;
+                    message = "00" + "FF" + "WW" + "A" + adr + word_number.ToString("X2");
                     foreach (string temp in Set_Signle)
                     {
                         string temp_front = string.Empty;
@@ -1361,9 +1361,9 @@ namespace PLC_FX
                 return send_Char_command;
             }
 
-            private string Write_DoubleD_rev_result(string para1)
+            private string Write_DoubleD_rev_result(string rev_hex)
             {
-                string res_rev_result = para1.Replace(" ", "");
+                string res_rev_result = rev_hex.Replace(" ", "");
 
                 string pass_rev_result = string.Empty;
                 if (!res_rev_result.Equals("0630304646"))
