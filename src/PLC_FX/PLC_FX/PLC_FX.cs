@@ -227,7 +227,7 @@ namespace PLC_FX
 
                     try
                     {
-                        int initial = int.Parse(start_adr.Remove(0, 1));
+                        int.Parse(start_adr.Remove(0, 1));
                     }
                     catch (Exception)
                     {
@@ -382,7 +382,7 @@ namespace PLC_FX
 
                     try
                     {
-                        int initial = int.Parse(start_adr.Remove(0, 1));
+                        int.Parse(start_adr.Remove(0, 1));
                     }
                     catch (Exception)
                     {
@@ -515,7 +515,7 @@ namespace PLC_FX
                     
                     try
                     {
-                        int initial = int.Parse(start_adr.Remove(0, 1));
+                        int.Parse(start_adr.Remove(0, 1));
                     }
                     catch (Exception)
                     {
@@ -666,7 +666,7 @@ namespace PLC_FX
                     
                     try
                     {
-                        int initial = int.Parse(start_adr.Remove(0, 1));
+                        int.Parse(start_adr.Remove(0, 1));
                     }
                     catch (Exception)
                     {
@@ -837,14 +837,13 @@ namespace PLC_FX
 
             public static byte[] GetBytes(string hexString)
             {
-                string temp = hexString;
-                int num = temp.Length / 2;
+                int num = hexString.Length / 2;
                 byte[] returnBytes = new byte[num];
                 #region 
                     string sub;
                     for (int i = 0, j = 0; i < returnBytes.Length; i++, j += 2)
                     {
-                        sub = new string(new char[] { temp[j], temp[j + 1] });
+                        sub = new string(new char[] { hexString[j], hexString[j + 1] });
                         returnBytes[i] = HexToByte(sub);
                     }
                 #endregion
@@ -868,7 +867,7 @@ namespace PLC_FX
                         err = "Command_err";
                         return "Err=" + err;
                     }
-                    if (Convert.ToInt32(adr.Length) != 5)
+                    if (adr.Length != 5)
                     {
                         err = "commandLength_err";
                         return "Err=" + err;
@@ -967,7 +966,7 @@ namespace PLC_FX
                     err = "Command_Err";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(adr.Length) != 5)
+                if (adr.Length != 5)
                 {
                     err = "Adr_Err1";
                     return "Err=" + err;
@@ -982,7 +981,7 @@ namespace PLC_FX
                     err = "Number_Err";
                     return "Err=" + err;
                 }
-                if (number !=Convert.ToInt32(Write_value.Length))
+                if (number !=Write_value.Length)
                 {
                     err = "number of value is not equal ";
                     return "Err=" + err;
@@ -1036,7 +1035,7 @@ namespace PLC_FX
                     err = "Err01";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(adr.Length) != 5)
+                if (adr.Length != 5)
                 {
                     err = "Err02";
                     return "Err=" + err;
@@ -1124,7 +1123,7 @@ namespace PLC_FX
                     err = "Command_Err";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(adr.Length) != 5)
+                if (adr.Length != 5)
                 {
                     err = "Adr_type_Err";
                     return "Err=" + err;
@@ -1215,7 +1214,7 @@ namespace PLC_FX
                     err = "Command_Err";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(adr.Length) != 5)
+                if (adr.Length != 5)
                 {
                     err = "Soft_Device_Err1";
                     return "Err=" + err;
@@ -1298,7 +1297,7 @@ namespace PLC_FX
                     err = "Command_Err";
                     return "Err=" + err;
                 }
-                if (Convert.ToInt32(adr.Length) != 5)
+                if (adr.Length != 5)
                 {
                     err = "Adr_Err1";
                     return "Err=" + err;
