@@ -15,7 +15,7 @@ namespace PLC_FX
             SerialPort sp = new SerialPort();
 
             bool readover = false;
-            bool readbz = false;
+            bool readstart = false;
             bool timeout = false;
             int p_SerialPortRecv = 0;
             private byte[] byteSerialPortRecv;
@@ -211,7 +211,7 @@ namespace PLC_FX
                 string adr_num=string.Empty;
                 string command=string.Empty;
                 string send_hex_command=string.Empty;
-                bool error_adr_num = true;
+                bool adr_num_valid = true;
                 string result=string.Empty;
                 #region judge adr 
                 if (start_adr.Substring(0, 1) != "M" && start_adr.Substring(0, 1) != "X" && start_adr.Substring(0, 1) != "Y" && start_adr.Substring(0, 1) != "D")
@@ -231,10 +231,10 @@ namespace PLC_FX
                     }
                     catch (Exception)
                     {
-                        error_adr_num = false;
+                        adr_num_valid = false;
                     }
 
-                    if (error_adr_num)
+                    if (adr_num_valid)
                     {
                         adr_num = System.Convert.ToInt16(start_adr.Remove(0, 1)).ToString("D4");
                     }
@@ -279,7 +279,7 @@ namespace PLC_FX
 
                 sp.DiscardInBuffer();
                 sp.DiscardOutBuffer();
-                readbz = false;
+                readstart = false;
                 readover = false;
                 timeout = false;
                 p_SerialPortRecv = 0;
@@ -304,7 +304,7 @@ namespace PLC_FX
                     
                     #endregion
                     SerialPortRecvTimeout.Start();
-                    while(!timeout && !readbz)
+                    while(!timeout && !readstart)
                     {
                         Thread.Sleep(2);
                     }
@@ -366,7 +366,7 @@ namespace PLC_FX
                 string adr_num = string.Empty;
                 string command = string.Empty;
                 string send_hex_command = string.Empty;
-                bool error_adr_num = true;
+                bool adr_num_valid = true;
                 string result = string.Empty;
                 #region judge adr 
                 if ( start_adr.Substring(0, 1) != "D")
@@ -386,10 +386,10 @@ namespace PLC_FX
                     }
                     catch (Exception)
                     {
-                        error_adr_num = false;
+                        adr_num_valid = false;
                     }
 
-                    if (error_adr_num)
+                    if (adr_num_valid)
                     {
                         adr_num = System.Convert.ToInt16(start_adr.Remove(0, 1)).ToString("D4");
                     }
@@ -421,7 +421,7 @@ namespace PLC_FX
 
                 sp.DiscardInBuffer();
                 sp.DiscardOutBuffer();
-                readbz = false;
+                readstart = false;
                 readover = false;
                 timeout = false;
                 p_SerialPortRecv = 0;
@@ -446,7 +446,7 @@ namespace PLC_FX
                     
                     #endregion
                     SerialPortRecvTimeout.Start();
-                    while(!timeout && !readbz)
+                    while(!timeout && !readstart)
                     {
                         Thread.Sleep(2);
                     }
@@ -499,7 +499,7 @@ namespace PLC_FX
                 string adr_num=string.Empty;
                 string command=string.Empty;
                 string send_hex_command=string.Empty;
-                bool error_adr_num = true;
+                bool adr_num_valid = true;
                 string result = string.Empty; 
                 #region judge addr
                     if(start_adr.Substring(0,1)!="M" && start_adr.Substring(0,1)!="Y"  && start_adr.Substring(0,1)!="D")
@@ -519,10 +519,10 @@ namespace PLC_FX
                     }
                     catch (Exception)
                     {
-                        error_adr_num = false;
+                        adr_num_valid = false;
                     }
 
-                    if (error_adr_num)
+                    if (adr_num_valid)
                     {
                         adr_num = System.Convert.ToInt16(start_adr.Remove(0, 1)).ToString("D4");
                     }
@@ -566,7 +566,7 @@ namespace PLC_FX
 
                     sp.DiscardInBuffer();
                     sp.DiscardOutBuffer();
-                    readbz = false;
+                    readstart = false;
                     readover = false;
                     timeout = false;
                     p_SerialPortRecv = 0;                
@@ -590,7 +590,7 @@ namespace PLC_FX
                         
                     #endregion
                         SerialPortRecvTimeout.Start();
-                        while(!timeout && !readbz)
+                        while(!timeout && !readstart)
                         {
                             Thread.Sleep(2);
                         }
@@ -650,7 +650,7 @@ namespace PLC_FX
                 string adr_num = string.Empty;
                 string command = string.Empty;
                 string send_hex_command = string.Empty;
-                bool error_adr_num = true;
+                bool adr_num_valid = true;
                 string result = string.Empty; 
                 #region judge addr
                     if(start_adr.Substring(0,1)!="D")
@@ -670,10 +670,10 @@ namespace PLC_FX
                     }
                     catch (Exception)
                     {
-                        error_adr_num = false;
+                        adr_num_valid = false;
                     }
 
-                    if (error_adr_num)
+                    if (adr_num_valid)
                     {
                         adr_num = System.Convert.ToInt16(start_adr.Remove(0, 1)).ToString("D4");
                     }
@@ -705,7 +705,7 @@ namespace PLC_FX
 
                     sp.DiscardInBuffer();
                     sp.DiscardOutBuffer();
-                    readbz = false;
+                    readstart = false;
                     readover = false;
                     timeout = false;
                     p_SerialPortRecv = 0;                
@@ -729,7 +729,7 @@ namespace PLC_FX
                         
                     #endregion
                         SerialPortRecvTimeout.Start();
-                        while(!timeout && !readbz)
+                        while(!timeout && !readstart)
                         {
                             Thread.Sleep(2);
                         }
@@ -777,7 +777,7 @@ namespace PLC_FX
                 try
                 {
                     SerialPortRecvTimer.Stop();
-                    readbz = true;
+                    readstart = true;
                     while (this.sp.BytesToRead < this.rev_bytenum && !this.timeout)
                     {
                         Thread.Sleep(2);
