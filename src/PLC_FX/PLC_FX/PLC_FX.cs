@@ -535,7 +535,7 @@ namespace PLC_FX
                 {
                     case "Y":
                     case "M":
-                        send_hex_command = Writecoil("Writecoil", command, number, Write_value);
+                        send_hex_command = Writecoil_command("Writecoil", command, number, Write_value);
                         rev_bytenum = 5;
                         break;
                     case "D":
@@ -957,7 +957,7 @@ namespace PLC_FX
                 return OKMessageData;
             }
 
-            private string Writecoil(string command_name, string adr, int number, string Write_value)
+            private string Writecoil_command(string command_name, string adr, int number, string Write_value)
             {
                 string err = string.Empty;
                 #region Check Error
